@@ -116,7 +116,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("ProgramLogin", pDataIN);
+            Call("ProgramLogin", (object)pDataIN);
             pDataOUT = null;
             pStError = "";
             if (pDataIN == null || pDataIN.Length == 0 || string.IsNullOrEmpty(pDataIN[0] as string))
@@ -131,7 +131,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Call("Generic", pDataIN);
+            Call("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return 0;
         }
@@ -155,18 +155,18 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Call("GenerarRMT", pDataIN);
+            Call("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Call("AsignaEmpresa", pDataIN);
+            Call("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("EjecutarSQL", pDataIN);
+            Call("EjecutarSQL", (object)pDataIN);
             pDataOUT = pDataIN;
             pStError = "";
             return 0;

@@ -83,12 +83,10 @@ namespace KWfNprocBD
           }
           catch (TimeoutException TimeOut)
           {
+              // The server may have applied the delta already, so it is not sent again on the
+              // new session.
               InicializaServer();
-              object dtObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-              if (dtObject == null)
-                  return System.DBNull.Value;
-              else
-                  return dtObject;
+              throw new System.Runtime.InteropServices.COMException(TimeOut.GetType().FullName + this.Message);
           }
           catch (System.Exception ex)
           {
@@ -300,12 +298,14 @@ namespace KWfNprocBD
 
       /// <summary>
       /// Both values are kept so InicializaServer can rebuild the channel later. Calling this
-      /// replaces the channel without closing the old one.
+      /// aborts the old channel and replaces it.
       /// </summary>
       public void Set_Appserver(String valueA, String valueB)
       {
           g_valueA = valueA;  
           g_valueB = valueB;
+          if (com != null)
+              ((IClientChannel)com).Abort();
         
           com = new ServiceWrapper<ServiceReference.IKWfNprocWCF>(valueA, valueB).Channel;
       }
@@ -590,15 +590,10 @@ namespace KWfNprocBD
           }
           catch (TimeoutException te)
           {
-              // Timeouts here reconnect and retry as well, unlike most calls, which report the
-              // session-expired message.
+              // Timeouts here reconnect as well, but the server may still be running the statement,
+              // so it is not sent again: the session-expired message is reported.
               InicializaServer();
-              // Reconecta y vuelve a ejecutar
-              object[] datain = ((object[])pDataIN);
-              object[] dataout;
-              int res = com.EjecutarSQL(datain, out dataout, out pStError);
-              pDataOUT = dataout;
-              return res;
+              throw new System.Runtime.InteropServices.COMException(te.GetType().FullName + "  " + this.Message);
           }
           catch (Exception ex)
           {

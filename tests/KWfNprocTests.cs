@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KWfNprocBD;
 using Xunit;
 using Server = AppServer.AppServer;
@@ -16,7 +18,24 @@ namespace Tests
     /// </summary>
     public class KWfNprocTests : IDisposable
     {
-        private readonly StringWriter serverLines = new StringWriter();
+        /// <summary>
+        /// Keeps the stand-in's lines; with DelayNextLine set, the server is held that long after
+        /// it has printed, and so has run, its next call.
+        /// </summary>
+        private class ServerLines : StringWriter
+        {
+            public TimeSpan DelayNextLine = TimeSpan.Zero;
+
+            public override void WriteLine(string value)
+            {
+                TimeSpan delay = DelayNextLine;
+                DelayNextLine = TimeSpan.Zero;
+                base.WriteLine(value);
+                Thread.Sleep(delay);
+            }
+        }
+
+        private readonly ServerLines serverLines = new ServerLines();
         private readonly int port;
         private ServiceHost host;
         private readonly KWfNproc proc = new KWfNproc();
@@ -47,6 +66,16 @@ namespace Tests
             object dataOut;
             string error;
             Assert.Equal(0, Login("ana", out dataOut, out error));
+        }
+
+        /// <summary>
+        /// Makes the next call on KWfNproc's channel time out after a second, and the server take two.
+        /// </summary>
+        private void TimeOutNextCall()
+        {
+            object com = typeof(KWfNproc).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proc);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            serverLines.DelayNextLine = TimeSpan.FromSeconds(2);
         }
 
         [Fact]
@@ -137,12 +166,26 @@ namespace Tests
             int recsOut;
             object parameters = "", ownerData = "";
             Assert.Equal(new object[0], proc.AS_GetRecords("None", -1, out recsOut, 0, "", ref parameters, ref ownerData));
-            host.Abort();
-            host = Server.Host(port);
+        }
+
+        [Fact]
+        public void AWriteThatTimesOutIsNotSentAgainButTheSessionIsRenewed()
+        {
+            Login();
+            TimeOutNextCall();
             object dataOut;
             string error;
-            Assert.Equal(0, proc.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
-            Assert.Equal(new object[] { "SELECT 2" }, dataOut);
+            COMException e = Assert.Throws<COMException>(() => proc.EjecutarSQL(new object[] { "UPDATE T" }, out dataOut, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Assert.Equal(0, proc.EjecutarSQL(new object[] { "SELECT 3" }, out dataOut, out error));
+
+            TimeOutNextCall();
+            int errorCount, recsOut;
+            object ownerData = "";
+            Assert.Throws<COMException>(() => proc.AS_ApplyUpdates("Late", new object[] { 2, "Luis" }, 0, out errorCount, ref ownerData));
+            object parameters = "";
+            Assert.Single((object[])proc.AS_GetRecords("Late", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+            Assert.Single(serverLines.ToString().Split('\n'), line => line.StartsWith("EjecutarSQL({ UPDATE T })"));
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace KWfNprocBD
          /// This must be called before any other member, because every call uses the channel
          /// created here.
          /// </summary>
-         void         Set_Appserver(String valueA, String valueB);
+         void         Set_Appserver(String host, String port);
          /// <summary>
          /// Returns 1 on error and 0 on success. A communication failure also returns 0.
          /// </summary>

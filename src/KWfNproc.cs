@@ -27,8 +27,8 @@ namespace KWfNprocBD
       private object g_data_in;
       private object g_data_out;
       private string g_Txterror;
-      private string g_valueA;
-      private string g_valueB;
+      private string g_host;
+      private string g_port;
 
       public KWfNproc()
       {
@@ -43,7 +43,7 @@ namespace KWfNprocBD
       /// </summary>
       private void InicializaServer()
       {
-          Set_Appserver(this.g_valueA, this.g_valueB);
+          Set_Appserver(this.g_host, this.g_port);
           // ProgramLogin returns 0 on a communication failure or timeout, so a failed reconnect
           // does not stop here. The next call on the new channel decides the outcome.
           if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -300,14 +300,14 @@ namespace KWfNprocBD
       /// Both values are kept so InicializaServer can rebuild the channel later. Calling this
       /// aborts the old channel and replaces it.
       /// </summary>
-      public void Set_Appserver(String valueA, String valueB)
+      public void Set_Appserver(String host, String port)
       {
-          g_valueA = valueA;  
-          g_valueB = valueB;
+          g_host = host;  
+          g_port = port;
           if (com != null)
               ((IClientChannel)com).Abort();
         
-          com = new ServiceWrapper<ServiceReference.IKWfNprocWCF>(valueA, valueB).Channel;
+          com = new ServiceWrapper<ServiceReference.IKWfNprocWCF>(host, port).Channel;
       }
 
       private void OnChannelFaulted(object sender, EventArgs e)

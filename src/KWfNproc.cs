@@ -509,8 +509,7 @@ namespace KWfNprocBD
           {
               object[] datain = ((object[])pDataIN);
 
-              int res = com.GenerarRMT(datain);
-              return res;
+              return com.GenerarRMT(datain);
 
           }
           catch (FaultException ex1)
